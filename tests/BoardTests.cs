@@ -176,5 +176,9 @@ public class BoardTests : SceneTest
         game.Command("move 2 0");
         game.Command("up");
         Assert.Single(log.ToString().Split('\n'), line => line.Contains("Level complete in 2 moves"));
+
+        // The released button settles with a flip that keeps its colour, after the board is done.
+        Play("G B+", "down 1 0", "up");
+        Assert.Single(log.ToString().Split('\n'), line => line.Contains("Level complete in 1 moves"));
     }
 }
