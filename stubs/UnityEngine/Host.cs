@@ -111,7 +111,6 @@ namespace UnityEngine
     {
         public Vector2 position;
         public TouchPhase phase;
-        public int fingerId;
     }
 
     public static class Input
@@ -127,7 +126,7 @@ namespace UnityEngine
         internal static void EndFrame()
         {
             touches = touches.Where(t => t.phase != TouchPhase.Ended)
-                .Select(t => new Touch { position = t.position, phase = TouchPhase.Stationary, fingerId = t.fingerId })
+                .Select(t => new Touch { position = t.position, phase = TouchPhase.Stationary })
                 .ToArray();
         }
     }
