@@ -269,6 +269,7 @@ public class Cube : MonoBehaviour
             callList.Add (new NextCall (currentDir, loadedColor, SequenceEndColor, delay, false));
         } else if (hidden) {
             function = loadedFunction;
+            transform.localScale = startScale;
             ChangeColor (currentDir, loadedColor, GetColor, delay, false);
             hidden = false;
         } else if (GetColor != loadedColor) {
@@ -698,6 +699,10 @@ public class Cube : MonoBehaviour
             // Sliding onto any other locked cube ends the current press.
             if (CubeEnabled || (function == CubeFunction.BUTTON && LAST_MOUSE_BUTTON_COLOR == GetColor))
             {
+                // A press that slid off this button's cluster made no move, so it may press again.
+                if (function == CubeFunction.BUTTON && ButtonCubes.Contains(LAST_INPUT_DOWN_CUBE)) {
+                    CAN_TRIGGER = true;
+                }
                 InputDown();
 
             } else if (!CubeEnabled)
@@ -1043,7 +1048,7 @@ public class Cube : MonoBehaviour
         ButtonCube.transform.parent = transform;
         ButtonCube.transform.localPosition = new Vector3();
         ButtonCube.transform.localScale = new Vector3(0.8f, 1.2f, 0.8f);
-        ButtonCube.transform.rotation = new Quaternion();
+        ButtonCube.transform.rotation = Quaternion.identity;
         ButtonCube.GetComponent<MeshRenderer>().material.color = buttonColor;
         ButtonCube.SetActive(true);
     }
@@ -1054,7 +1059,7 @@ public class Cube : MonoBehaviour
         {
             ButtonCube.transform.localPosition = new Vector3();
             ButtonCube.transform.localScale = new Vector3(0.8f, 1.2f, 0.8f);
-            ButtonCube.transform.rotation = new Quaternion();
+            ButtonCube.transform.rotation = Quaternion.identity;
             ButtonCube.SetActive(true);
         } else {
             CreateButtonCube ();

@@ -77,6 +77,12 @@ public class BoardTests : SceneTest
         game.Command("up");
         Assert.Equal("B R+ R+ B", Board(game));
         Assert.Equal(0, game.Level.UserMoves);
+
+        // Sliding on to another cube of the cluster presses it again.
+        game = Play("B R+ R+ B", "down 1 0", "move 2 0");
+        Assert.Equal(0.5, Y(game, 1, 0), 3);
+        game.Command("up");
+        Assert.Equal("R R R R", Board(game));
     }
 
     [Fact]
@@ -125,6 +131,15 @@ public class BoardTests : SceneTest
         }
         Frames(2);
         Assert.Equal("R R G/B+ B+ G", Board(game));
+
+        // A hidden board comes back at its size.
+        game.Cubes[0, 0].ShowHideAnimation(0, 0);
+        Frames(2);
+        foreach (Cube cube in game.Cubes) {
+            cube.RestoreColor(0);
+        }
+        Frames(2);
+        Assert.All(game.Cubes.Cast<Cube>(), cube => Assert.Equal(1, cube.transform.localScale.x, 3));
     }
 
     [Fact]

@@ -68,6 +68,8 @@ namespace UnityEngine
             this.w = w;
         }
 
+        public static Quaternion identity => new Quaternion(0, 0, 0, 1);
+
         /// <summary>Turns about z, then x, then y, by the given degrees.</summary>
         public static Quaternion Euler(Vector3 euler)
         {
