@@ -22,7 +22,7 @@ public class Cube : MonoBehaviour
 
     public delegate void OnTriggerListener();
 
-    readonly List<Cube.OnTriggerListener> onTriggerListeners = new List<Cube.OnTriggerListener>();
+    readonly List<OnTriggerListener> onTriggerListeners = new List<OnTriggerListener>();
 
     List<Cube> neighbors;
 
@@ -358,8 +358,7 @@ public class Cube : MonoBehaviour
         float moveTime = 0.25f;
 		var x = transform.localPosition.x;
 		var z = transform.localPosition.z;
-        float functionY = 0;
-        functionY = GetFunctionY();
+        float functionY = GetFunctionY();
 
         var moveTween   = transform.DOLocalMove(new Vector3(x, 1.0f, z), moveTime);
 		currentAnimationDelay = delay;
@@ -626,8 +625,7 @@ public class Cube : MonoBehaviour
 
                 if (next == null)
                     break;
-                bool retVal = start.MakeMove(start.GetNeighborDir(next));
-                if (retVal)
+                if (start.MakeMove(start.GetNeighborDir(next)))
                 {
                     LAST_INPUT_DOWN_CUBE = next;
                     return true;
@@ -790,10 +788,7 @@ public class Cube : MonoBehaviour
             List<Cube> leftList  = GetColorNeighboors(leftDir);
             List<Cube> rightList = GetColorNeighboors(rightDir);
 
-            ChangeColorProcess process;
-            process = new ChangeColorProcess(Level, this, leftList, rightList, neighbor.GetColor, dir);
-            process.Apply();
-            process = null;
+            new ChangeColorProcess(Level, this, leftList, rightList, neighbor.GetColor, dir).Apply();
             return true;
         }
         // A blocked move into a locked cube makes its whole locked area bounce, to show that it is
@@ -1011,9 +1006,8 @@ public class Cube : MonoBehaviour
     {
         if (!IsPlaying && function == CubeFunction.DISABLED) {
             KillDisabledAnimation ();
-            var a = transform.DOLocalMoveY (DISABLED_Y_POSITION - 0.3f, 0.5f);
             disabledSequenceAnimation = DOTween.Sequence ();
-            disabledSequenceAnimation.Append (a);
+            disabledSequenceAnimation.Append (transform.DOLocalMoveY (DISABLED_Y_POSITION - 0.3f, 0.5f));
             disabledSequenceAnimation.Append (transform.DOLocalMoveY (DISABLED_Y_POSITION, 0.5f));
             disabledSequenceAnimation.Play ();
         }
