@@ -161,8 +161,8 @@ public class Cube : MonoBehaviour
 
 	Cube GetNeighbor(Collider [] list)
 	{
-		foreach (Collider gameObject in list) {
-			Cube neighbor = gameObject.gameObject.GetComponent<Cube> ();
+		foreach (Collider collider in list) {
+			Cube neighbor = collider.gameObject.GetComponent<Cube> ();
 			if (neighbor != this) {
 				return neighbor;
 			}
@@ -714,11 +714,11 @@ public class Cube : MonoBehaviour
     void InputExit() {
         if (TouchInput.MouseDown() && CubeEnabled && CAN_TRIGGER && !IsPlaying && TouchInput.InputEnabled)
         {
-            Vector3 mouseUpPos = mouseDownPos;
+            Vector3 downPos = mouseDownPos;
             Vector3 mousePos = TouchInput.GetLastKnownTouchPosition();
-            mousePos.z = mouseUpPos.z = 0;
+            mousePos.z = downPos.z = 0;
 
-            Cube next = GetNeighborByVector(mouseUpPos - mousePos);
+            Cube next = GetNeighborByVector(downPos - mousePos);
             MakeMove(GetNeighborDir(next));
 
         }
