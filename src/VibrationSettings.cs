@@ -141,7 +141,7 @@ public class VibrationSettings : MonoBehaviour
     private IEnumerator ExecuteAfterTime(float time, int vibrationType)
     {
         yield return new WaitForSeconds(time);
-        Assets.Scripts.Utils.VibrationManager.INSTANCE.PlayVibration(vibrationType);
+        VibrationManager.INSTANCE.PlayVibration(vibrationType);
     }
 
     // Use this for initialization
